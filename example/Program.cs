@@ -10,6 +10,7 @@ public static class Program
 		string data = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "scene.json");
 		Game.Register(File.ReadAllText(data));
 		Engine.Load(0);
+		Engine.Frame();
 		Console.Write(Engine.Screen());
 		for (string line; Engine.running && (line = Console.ReadLine()) != null;)
 		{
