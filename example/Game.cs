@@ -168,8 +168,9 @@ public static class Game
 		{
 			if (!(reader.Value is string name))
 				return null;
-			if (!assets.TryGetValue(type.Name + "/" + name, out UnityEngine.Object asset))
-				assets[type.Name + "/" + name] = asset = (UnityEngine.Object)Activator.CreateInstance(type, name);
+			string key = type.Name + "/" + name;
+			if (!assets.TryGetValue(key, out UnityEngine.Object asset))
+				assets[key] = asset = (UnityEngine.Object)Activator.CreateInstance(type, name);
 			return asset;
 		}
 

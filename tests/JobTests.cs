@@ -232,9 +232,9 @@ public class JobTests
 			for (int i = 0; i < handler.bgShapeImage.Length; i++)
 			{
 				OptionShaker shaker = handler.bgShapeImage[i].GetComponent<OptionShaker>();
-				Transform shape = shaker.transform;
-				moves.Add(((RectTransform)shape).anchoredPosition.x);
-				Assert.InRange(((RectTransform)shape).anchoredPosition.x, -shaker.moveAmount, shaker.moveAmount);
+				RectTransform shape = shaker.GetComponent<RectTransform>();
+				moves.Add(shape.anchoredPosition.x);
+				Assert.InRange(shape.anchoredPosition.x, -shaker.moveAmount, shaker.moveAmount);
 				Assert.InRange(shape.eulerAngles.z, -shaker.rotateAmount, shaker.rotateAmount);
 				Assert.InRange(shape.localScale.x, 1f - shaker.scaleAmount, 1f + shaker.scaleAmount);
 				Color expected = DialogueHandler.bgColor + new Color(-0.05f, 0.05f, -0.05f, 0f) - new Color(0.1f, 0.1f, 0.1f, 0f) * i;
