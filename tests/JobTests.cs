@@ -159,6 +159,10 @@ public class JobTests
 		Assert.Equal("Day 2", handler.day_UI.text);
 		Assert.Equal("morning", handler.curTimeOfDay.sprite.name);
 		Assert.Equal("Day two", Line);
+
+		NewGame();
+		Do("click", "click", "2", "click");
+		Assert.Equal("Hug!", Line);
 	}
 
 	[Fact]

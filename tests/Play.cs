@@ -81,7 +81,7 @@ static class Play
 		    { "text": "Night", "choice": [], "noPortrait": true },
 		    { "text": "Sleep", "choice": [], "nextDay": true } ],
 		  "eatDialogue1": [ { "text": "Yum", "choice": [] }, { "text": "Back", "choice": [], "nextDay": true, "treePath": 1, "path": 1 } ],
-		  "playDialogue1": [ { "text": "Ouch", "choice": [], "statToChange": "random", "statChangeAmount": -9 } ],
+		  "playDialogue1": [ { "text": "Ouch", "choice": [], "statToChange": "random", "statChangeAmount": -9, "treePath": 1, "treePathDayTimeChange": 2, "path": 3 } ],
 		  "greatSleepDialogue": [ { "text": "Great", "choice": [] }, { "text": "Zz", "choice": [], "nextDay": true } ],
 		  "goodSleepDialogue": [ { "text": "Good", "choice": [] } ],
 		  "killDialogue1": [ { "text": "K1", "choice": [ { "text": "Ignore", "path": 2 }, { "typeOfChoice": "kill", "text": "Obey", "path": 3 } ] },

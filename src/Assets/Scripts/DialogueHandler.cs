@@ -660,6 +660,8 @@ public class DialogueHandler : MonoBehaviour
             {
                 int oldPath = curDialogue;
 
+                Dialogue[] oldTree = curDialogueTree;
+
                 bool addPath = false;
 
                 if (curDialogueTree[curDialogue].path == 3333)
@@ -681,17 +683,17 @@ public class DialogueHandler : MonoBehaviour
 
                 if (!addPath)
                 {
-                    if (curDialogueTree[oldPath].path != 0)
+                    if (oldTree[oldPath].path != 0)
                     {
-                        if (curTime == 2 && curDialogueTree[oldPath].aftPath != 0)
+                        if (curTime == 2 && oldTree[oldPath].aftPath != 0)
                         {
-                            curDialogue = curDialogueTree[oldPath].aftPath - 1;
+                            curDialogue = oldTree[oldPath].aftPath - 1;
                         }
                         else
                         {
-                            curDialogue = curDialogueTree[oldPath].path - 1;
+                            curDialogue = oldTree[oldPath].path - 1;
                         }
-                    }else if ((curDialogueTree[oldPath].treePath == 0 && !changedDialogueTree) || (curDialogueTree[oldPath].treePath != 0 && curDialogueTree[curDialogue].treePathDayTimeChange-1 != curTime))
+                    }else if ((oldTree[oldPath].treePath == 0 && !changedDialogueTree) || (oldTree[oldPath].treePath != 0 && oldTree[oldPath].treePathDayTimeChange-1 != curTime))
                     {
                         curDialogue += 1;
                     }
