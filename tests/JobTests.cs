@@ -69,8 +69,9 @@ public class JobTests
 	{
 		Open(1);
 		Engine.Screen();
-		Engine.Click();
+		Engine.Touch(true);
 		Engine.Run(0.2f);
+		Engine.Touch(false);
 		Assert.Equal("He", Line);
 		Assert.Equal(new Color(1f, 0f, 1f), Handler.dialogueText_UI.color);
 		Engine.Click();

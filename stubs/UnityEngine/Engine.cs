@@ -64,6 +64,12 @@ namespace UnityEngine
 			Input.nextKey = key;
 		}
 
+		// A finger put on the screen stays there, one touch, until it is lifted.
+		public static void Touch(bool down)
+		{
+			Input.finger = down;
+		}
+
 		public static void Run(float seconds)
 		{
 			for (int i = 0; i < Math.Round(seconds / step) && running; i++)
@@ -218,22 +224,31 @@ namespace UnityEngine
 		Escape
 	}
 
-	public struct Touch
+	public enum TouchPhase
 	{
+		Began,
+		Stationary
 	}
 
-	// A click or a key queued by the host holds for the next frame only.
+	public struct Touch
+	{
+		public TouchPhase phase { get; internal set; }
+	}
+
+	// A click or a key queued by the host holds for the next frame only; a finger's touch begins on its first frame.
 	public static class Input
 	{
 		internal static bool nextClick;
 
 		internal static KeyCode? nextKey;
 
+		internal static bool finger;
+
 		private static bool click;
 
 		private static KeyCode? key;
 
-		public static Touch[] touches { get; } = new Touch[0];
+		public static Touch[] touches { get; private set; } = new Touch[0];
 
 		public static bool GetMouseButtonDown(int button)
 		{
@@ -251,6 +266,7 @@ namespace UnityEngine
 			key = nextKey;
 			nextClick = false;
 			nextKey = null;
+			touches = finger ? new[] { new Touch { phase = touches.Length == 0 ? TouchPhase.Began : TouchPhase.Stationary } } : new Touch[0];
 		}
 	}
 }

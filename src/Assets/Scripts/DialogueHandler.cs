@@ -288,7 +288,7 @@ public class DialogueHandler : MonoBehaviour
 
         if (!goToNextDay)
         {
-            if (Input.GetMouseButtonDown(0) || Input.touches.Length > 0)
+            if (Input.GetMouseButtonDown(0) || (Input.touches.Length > 0 && Input.touches[0].phase == TouchPhase.Began))
             {
                 audioSource.PlayOneShot(click);
 
