@@ -26,7 +26,8 @@ public static class Game
 		Engine.Register(1, () => BuildGame(read));
 	}
 
-	// A command as a player gives it; the game then runs on for a second. False for an unknown command.
+	// A command as a player gives it; the game then runs on for a second. False for an unknown command, a level
+	// other than the two registered, or a wait with no number.
 	public static bool Do(string command)
 	{
 		string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -38,11 +39,11 @@ public static class Game
 			case "esc":
 				Engine.Press(KeyCode.Escape);
 				break;
-			case "level":
-				UnityEngine.Object.FindObjectOfType<Loader>()?.GoToLevel(int.Parse(words[1]));
+			case "level" when int.TryParse(words.ElementAtOrDefault(1), out int level) && (level == 0 || level == 1):
+				UnityEngine.Object.FindObjectOfType<Loader>()?.GoToLevel(level);
 				break;
-			case "wait":
-				Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+			case "wait" when float.TryParse(words.ElementAtOrDefault(1), NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds):
+				Engine.Run(seconds);
 				break;
 			case "1": case "2": case "3": case "4":
 				int option = int.Parse(words[0]);

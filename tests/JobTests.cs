@@ -30,6 +30,7 @@ public class JobTests
 		Open(0, "{ \"autoLoad\": false }");
 		Do("level 1", "wait 2");
 		Assert.Null(Handler);
+		Assert.False(Game.Do("level") || Game.Do("level two") || Game.Do("level 2") || Game.Do("wait") || Game.Do("wait soon"));
 		Do("level 1", "level 0", "wait 2");
 		Assert.NotNull(Handler);
 	}
