@@ -232,6 +232,7 @@ public class JobTests
 		DialogueHandler handler = NewGame();
 		Do("click", "click");
 		List<float> moves = new List<float>();
+		List<float> turns = new List<float>();
 		for (int frame = 0; frame < 300; frame++)
 		{
 			Engine.Frame();
@@ -241,7 +242,8 @@ public class JobTests
 				RectTransform shape = shaker.GetComponent<RectTransform>();
 				moves.Add(shape.anchoredPosition.x);
 				Assert.InRange(shape.anchoredPosition.x, -shaker.moveAmount, shaker.moveAmount);
-				Assert.InRange(shape.eulerAngles.z, -shaker.rotateAmount, shaker.rotateAmount);
+				turns.Add(Mathf.DeltaAngle(0f, shape.eulerAngles.z));
+				Assert.InRange(turns.Last(), -shaker.rotateAmount, shaker.rotateAmount);
 				Assert.InRange(shape.localScale.x, 1f - shaker.scaleAmount, 1f + shaker.scaleAmount);
 				Color expected = DialogueHandler.bgColor + new Color(-0.05f, 0.05f, -0.05f, 0f) - new Color(0.1f, 0.1f, 0.1f, 0f) * i;
 				Assert.Equal(expected, handler.bgShapeImage[i].color);
@@ -253,6 +255,7 @@ public class JobTests
 			}
 		}
 		Assert.True(moves.Min() < 0f && moves.Max() > 0f);
+		Assert.True(turns.Min() < 0f && turns.Max() > 0f);
 	}
 
 	[Fact]

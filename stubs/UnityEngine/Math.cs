@@ -93,6 +93,13 @@ namespace UnityEngine
 		{
 			return from + (to - from) * Clamp(t, 0f, 1f);
 		}
+
+		// The shortest turn from one angle to another, within -180 to 180 degrees.
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = (target - current) % 360f;
+			return delta > 180f ? delta - 360f : delta <= -180f ? delta + 360f : delta;
+		}
 	}
 
 	public static class Random

@@ -124,7 +124,14 @@ namespace UnityEngine
 
 		public Transform parent { get; private set; }
 
-		public Vector3 eulerAngles;
+		private Vector3 angles;
+
+		// As in Unity, each angle reads back within 0 to 360 degrees.
+		public Vector3 eulerAngles
+		{
+			get { return angles; }
+			set { angles = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z)); }
+		}
 
 		public Vector3 localScale = Vector3.one;
 
@@ -143,6 +150,12 @@ namespace UnityEngine
 		public void Rotate(Vector3 angles)
 		{
 			eulerAngles += angles;
+		}
+
+		private static float Wrap(float angle)
+		{
+			float wrapped = angle % 360f;
+			return wrapped < 0f ? wrapped + 360f : wrapped;
 		}
 	}
 

@@ -105,7 +105,7 @@ public class OptionShaker : MonoBehaviour
 			base.transform.localScale -= Vector3.one * (scaleAmount * Time.deltaTime);
 		}
 		base.transform.localScale = new Vector3(Mathf.Clamp(base.transform.localScale.x, firstScale.x - scaleAmount, firstScale.x + scaleAmount), Mathf.Clamp(base.transform.localScale.y, firstScale.y - scaleAmount, firstScale.y + scaleAmount), Mathf.Clamp(base.transform.localScale.z, firstScale.z - scaleAmount, firstScale.z + scaleAmount));
-		base.transform.eulerAngles = new Vector3(base.transform.eulerAngles.x, base.transform.eulerAngles.y, Mathf.Clamp(base.transform.eulerAngles.z, firstRot - rotateAmount, firstRot + rotateAmount));
+		base.transform.eulerAngles = new Vector3(base.transform.eulerAngles.x, base.transform.eulerAngles.y, firstRot + Mathf.Clamp(Mathf.DeltaAngle(firstRot, base.transform.eulerAngles.z), 0f - rotateAmount, rotateAmount));
 		if (colorChange == colorChangeType.random)
 		{
 			optionText.color = new Color(Mathf.Lerp(randomColors[0], optionText.color.r, curSwitchTime), Mathf.Lerp(randomColors[1], optionText.color.g, curSwitchTime), Mathf.Lerp(randomColors[2], optionText.color.b, curSwitchTime), 1f);
