@@ -266,7 +266,7 @@ namespace UnityEngine
 			key = nextKey;
 			nextClick = false;
 			nextKey = null;
-			touches = finger ? new[] { new Touch { phase = touches.Length == 0 ? TouchPhase.Began : TouchPhase.Stationary } } : new Touch[0];
+			touches = finger ? new[] { new Touch { phase = touches.Length == 0 ? TouchPhase.Began : TouchPhase.Stationary } } : Array.Empty<Touch>();
 		}
 	}
 }
