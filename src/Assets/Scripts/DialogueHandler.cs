@@ -60,7 +60,7 @@ public class DialogueHandler : MonoBehaviour
 {
     bool gameStart = false;
 
-    bool endGameYo = false;
+    bool endGameAfterFade = false;
 
     AudioSource audioSource;
 
@@ -237,7 +237,7 @@ public class DialogueHandler : MonoBehaviour
 
     bool restartedGame = false;
 
-    bool talkTalkTalk = false;
+    bool enteredTalkTree = false;
 
     public Sprite finalShapeSprite;
 
@@ -255,7 +255,7 @@ public class DialogueHandler : MonoBehaviour
 
     public Text credits;
 
-    bool wew = false;
+    bool onTitleScreen = false;
 
     public string clickToStartText;
 
@@ -277,7 +277,7 @@ public class DialogueHandler : MonoBehaviour
     {
         curTextSpeed = textSpeed;
         ResetDialogue();
-        wew = true;
+        onTitleScreen = true;
         ResetGame();
     }
 
@@ -376,7 +376,7 @@ public class DialogueHandler : MonoBehaviour
 
         curDialogue = 0;
 
-        talkTalkTalk = false;
+        enteredTalkTree = false;
 
         curDialogueTree = GetDialogueTree(1);
 
@@ -395,14 +395,14 @@ public class DialogueHandler : MonoBehaviour
 
     void ResetDialogue()
     {
-        if (!wew)
+        if (!onTitleScreen)
         {
             audioSource.Play();
-            wew = true;
+            onTitleScreen = true;
         }
         else
         {
-            wew = false;
+            onTitleScreen = false;
         }
 
         logo.enabled = true;
@@ -572,7 +572,7 @@ public class DialogueHandler : MonoBehaviour
                     {
                         if (endGame)
                         {
-                            endGameYo = true;
+                            endGameAfterFade = true;
                         }
 
                         ResetDialogue();
@@ -586,9 +586,9 @@ public class DialogueHandler : MonoBehaviour
                     goToNextDay = false;
                     startingNextDay = false;
                     doneNextDay = true;
-                    if (curDay >= 8 || endGameYo)
+                    if (curDay >= 8 || endGameAfterFade)
                     {
-                        endGameYo = false;
+                        endGameAfterFade = false;
 
                         ResetGame();
                     }
@@ -630,7 +630,7 @@ public class DialogueHandler : MonoBehaviour
 
     void ProcessDialogue(bool add)
     {
-        if (!talkTalkTalk)
+        if (!enteredTalkTree)
         {
             if (curDialogueTree[curDialogue].choice.Length > 0)
             {
@@ -647,7 +647,7 @@ public class DialogueHandler : MonoBehaviour
         }
         else
         {
-            talkTalkTalk = false;
+            enteredTalkTree = false;
         }
 
         if (!choiceTime)
@@ -740,17 +740,17 @@ public class DialogueHandler : MonoBehaviour
             if (curDialogueTree[curDialogue].emotionType != emotion.none
                 && curEmotion[curDay-1] != emotion.love)
             {
-                curEmotion[curDay-1] = (emotion)curDialogueTree[curDialogue].emotionType;
+                curEmotion[curDay-1] = curDialogueTree[curDialogue].emotionType;
             }
 
             if (curDialogueTree[curDialogue].statToChange != Dialogue.statType.none)
             {
-                int lol = Random.Range(0,3);
+                int statIndex = Random.Range(0,3);
                 if (curDialogueTree[curDialogue].statToChange != Dialogue.statType.random)
                 {
-                    lol = (int)curDialogueTree[curDialogue].statToChange - 1;
+                    statIndex = (int)curDialogueTree[curDialogue].statToChange - 1;
                 }
-                statAmount[lol] = Mathf.Clamp(statAmount[lol] + curDialogueTree[curDialogue].statChangeAmount, 0, 5);
+                statAmount[statIndex] = Mathf.Clamp(statAmount[statIndex] + curDialogueTree[curDialogue].statChangeAmount, 0, 5);
             }
 
             doneNextDay = false;
@@ -877,7 +877,7 @@ public class DialogueHandler : MonoBehaviour
             case 8: return GetActionDialogue("eat",curDay-1);
             case 9: return GetActionDialogue("play",curDay-1);
             case 10: return GetActionDialogue("sleep",curDay-1);
-            case 11: talkTalkTalk = true; return GetActionDialogue("talk",curDay-1);
+            case 11: enteredTalkTree = true; return GetActionDialogue("talk",curDay-1);
             case 12: /* NIGHTMARES */
                 int lowestStat = 5;
 
