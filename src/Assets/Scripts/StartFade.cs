@@ -9,17 +9,15 @@ public class StartFade : MonoBehaviour
 
 	private void Awake()
 	{
-		StartCoroutine(GetDunkedOn());
+		StartCoroutine(FadeOut());
 	}
 
-	private IEnumerator GetDunkedOn()
+	private IEnumerator FadeOut()
 	{
-		int i = 0;
 		while (fader.color.a > 0f)
 		{
 			fader.color = new Color(fader.color.r, fader.color.g, fader.color.b, Mathf.Clamp(fader.color.a - Time.deltaTime * 2f, 0f, 1f));
 			yield return new WaitForSeconds(0.05f);
-			i++;
 		}
 		fader.enabled = false;
 	}
