@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,16 +42,15 @@ public class OptionShaker : MonoBehaviour
 
 	private void Awake()
 	{
-		int randomChance = UnityEngine.Random.Range(0, 2);
-		if (randomChance != 0)
+		if (Random.Range(0, 2) != 0)
 		{
 			flipAction = !flipAction;
 		}
 		if (colorChange == colorChangeType.random)
 		{
-			randomColors[0] = UnityEngine.Random.Range(0f, 0.2f);
-			randomColors[1] = UnityEngine.Random.Range(0f, 0.2f);
-			randomColors[2] = UnityEngine.Random.Range(0f, 0.2f);
+			randomColors[0] = Random.Range(0f, 0.2f);
+			randomColors[1] = Random.Range(0f, 0.2f);
+			randomColors[2] = Random.Range(0f, 0.2f);
 			optionText = GetComponent<Text>();
 			optionText.color = new Color(randomColors[0], randomColors[1], randomColors[2], 1f);
 		}
@@ -70,8 +68,8 @@ public class OptionShaker : MonoBehaviour
 	{
 		rectTransform = GetComponent<RectTransform>();
 		firstPos = rectTransform.anchoredPosition;
-		firstRot = base.transform.eulerAngles.z;
-		firstScale = base.transform.localScale;
+		firstRot = transform.eulerAngles.z;
+		firstScale = transform.localScale;
 		curSwitchTime = 1f;
 	}
 
@@ -81,9 +79,9 @@ public class OptionShaker : MonoBehaviour
 		{
 			if (colorChange == colorChangeType.random)
 			{
-				randomColors[0] = UnityEngine.Random.Range(0f, 0.2f);
-				randomColors[1] = UnityEngine.Random.Range(0f, 0.2f);
-				randomColors[2] = UnityEngine.Random.Range(0f, 0.2f);
+				randomColors[0] = Random.Range(0f, 0.2f);
+				randomColors[1] = Random.Range(0f, 0.2f);
+				randomColors[2] = Random.Range(0f, 0.2f);
 			}
 			flipAction = !flipAction;
 			curSwitchTime = 1f;
@@ -95,17 +93,17 @@ public class OptionShaker : MonoBehaviour
 		if (flipAction)
 		{
 			rectTransform.anchoredPosition = Vector2.Lerp(new Vector2(firstPos.x + moveAmount, firstPos.y - moveAmount), rectTransform.anchoredPosition, curSwitchTime);
-			base.transform.Rotate(new Vector3(0f, 0f, rotateAmount * Time.deltaTime));
-			base.transform.localScale += Vector3.one * (scaleAmount * Time.deltaTime);
+			transform.Rotate(new Vector3(0f, 0f, rotateAmount * Time.deltaTime));
+			transform.localScale += Vector3.one * (scaleAmount * Time.deltaTime);
 		}
 		else
 		{
 			rectTransform.anchoredPosition = Vector2.Lerp(new Vector2(firstPos.x - moveAmount, firstPos.y + moveAmount), rectTransform.anchoredPosition, curSwitchTime);
-			base.transform.Rotate(new Vector3(0f, 0f, 0f - rotateAmount * Time.deltaTime));
-			base.transform.localScale -= Vector3.one * (scaleAmount * Time.deltaTime);
+			transform.Rotate(new Vector3(0f, 0f, -rotateAmount * Time.deltaTime));
+			transform.localScale -= Vector3.one * (scaleAmount * Time.deltaTime);
 		}
-		base.transform.localScale = new Vector3(Mathf.Clamp(base.transform.localScale.x, firstScale.x - scaleAmount, firstScale.x + scaleAmount), Mathf.Clamp(base.transform.localScale.y, firstScale.y - scaleAmount, firstScale.y + scaleAmount), Mathf.Clamp(base.transform.localScale.z, firstScale.z - scaleAmount, firstScale.z + scaleAmount));
-		base.transform.eulerAngles = new Vector3(base.transform.eulerAngles.x, base.transform.eulerAngles.y, firstRot + Mathf.Clamp(Mathf.DeltaAngle(firstRot, base.transform.eulerAngles.z), 0f - rotateAmount, rotateAmount));
+		transform.localScale = new Vector3(Mathf.Clamp(transform.localScale.x, firstScale.x - scaleAmount, firstScale.x + scaleAmount), Mathf.Clamp(transform.localScale.y, firstScale.y - scaleAmount, firstScale.y + scaleAmount), Mathf.Clamp(transform.localScale.z, firstScale.z - scaleAmount, firstScale.z + scaleAmount));
+		transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, firstRot + Mathf.Clamp(Mathf.DeltaAngle(firstRot, transform.eulerAngles.z), -rotateAmount, rotateAmount));
 		if (colorChange == colorChangeType.random)
 		{
 			optionText.color = new Color(Mathf.Lerp(randomColors[0], optionText.color.r, curSwitchTime), Mathf.Lerp(randomColors[1], optionText.color.g, curSwitchTime), Mathf.Lerp(randomColors[2], optionText.color.b, curSwitchTime), 1f);
