@@ -145,13 +145,13 @@ public class AnimatedPortrait : MonoBehaviour
 
         for (int i = 0; i < emotion.Length; i++)
         {
-            if (emotion[i].fromEmotion.Equals(fromSprite) && emotion[i].toEmotion.Equals(toSprite) && portrait.enabled == true)
+            if (emotion[i].fromEmotion.Equals(fromSprite) && emotion[i].toEmotion.Equals(toSprite) && portrait.enabled)
             {
                 curEmotion = i;
                 curFrame = 0;
                 curTime = frameLength;
                 
-                if (!nextDay && portrait.enabled == true)
+                if (!nextDay && portrait.enabled)
                 {
                     animating = true;
                 }
@@ -209,12 +209,12 @@ public class AnimatedPortrait : MonoBehaviour
         fadeObject.color = new Color(0, 0, 0, 0);
         fadeObject.enabled = true;
         Text dialogueBoxText = null;
-        if (isDialogueBox == true)
+        if (isDialogueBox)
         {
             dialogueBoxText = fadeObject.transform.GetChild(0).GetComponent<Text>();
         }
 
-        for (int i = 0; fadeObject.color.a < 1; i++)
+        while (fadeObject.color.a < 1)
         {
             fadeObject.color = new Color(Mathf.Clamp(fadeObject.color.r + Time.deltaTime * 11, 0f, 1f), Mathf.Clamp(fadeObject.color.g + Time.deltaTime * 11, 0f, 1f), Mathf.Clamp(fadeObject.color.b + Time.deltaTime * 11, 0f, 1f), Mathf.Clamp(fadeObject.color.a + Time.deltaTime * 15, 0f, 1f));
             if (dialogueBoxText != null)
@@ -228,7 +228,7 @@ public class AnimatedPortrait : MonoBehaviour
         {
             dialogueBoxText.color = new Color(dialogueBoxText.color.r, dialogueBoxText.color.g, dialogueBoxText.color.b, 1);
         }
-        if (triggerFadeBool == true)
+        if (triggerFadeBool)
         {
             fading = false;
         }
@@ -236,12 +236,12 @@ public class AnimatedPortrait : MonoBehaviour
     public IEnumerator FadeOut(Image fadeObject, bool triggerFadeBool, bool isDialogueBox)
     {
         Text dialogueBoxText = null;
-        if (isDialogueBox == true)
+        if (isDialogueBox)
         {
             dialogueBoxText = fadeObject.transform.GetChild(0).GetComponent<Text>();
         }
 
-        for (int i = 0; fadeObject.color.a > 0; i++)
+        while (fadeObject.color.a > 0)
         {
             fadeObject.color = new Color(Mathf.Clamp(fadeObject.color.r - Time.deltaTime * 11, 0f, 1f), Mathf.Clamp(fadeObject.color.g - Time.deltaTime * 11, 0f, 1f), Mathf.Clamp(fadeObject.color.b - Time.deltaTime * 11, 0f, 1f), Mathf.Clamp(fadeObject.color.a - Time.deltaTime * 15, 0f, 1f));
             yield return new WaitForSeconds(0.05f);
@@ -256,7 +256,7 @@ public class AnimatedPortrait : MonoBehaviour
         {
             dialogueBoxText.color = new Color(dialogueBoxText.color.r, dialogueBoxText.color.g, dialogueBoxText.color.b, 0);
         }
-        if (triggerFadeBool == true)
+        if (triggerFadeBool)
         {
             fading = false;
         }

@@ -58,7 +58,7 @@ public class Loader : MonoBehaviour
 			sync.allowSceneActivation = false;
 		}
 
-		for (int i = 0; fader.color.a > 0; i++)
+		while (fader.color.a > 0)
 		{
 			fader.color = new Color(fader.color.r, fader.color.g, fader.color.b, Mathf.Clamp(fader.color.a - Time.deltaTime * fadeSpd, 0, 1));
 			yield return new WaitForSeconds(0.02f);
@@ -69,7 +69,7 @@ public class Loader : MonoBehaviour
 
 	IEnumerator SceneLoad()
 	{
-		for (int i = 0; fader.color.a < 1; i++)
+		while (fader.color.a < 1)
 		{
 			fader.color = new Color(fader.color.r, fader.color.g, fader.color.b, Mathf.Clamp(fader.color.a + Time.deltaTime * fadeSpd, 0, 1));
 			yield return new WaitForSeconds(0.02f);
